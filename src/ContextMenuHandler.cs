@@ -85,7 +85,7 @@ namespace SCPDMAddin
                     string _text = _name.Substring(24);
                     string _url = kvp.Value;
                     SCPDMContextMenuOpenURLCommandCapsule _commandCapsule =
-                        new SCPDMContextMenuOpenURLCommandCapsule(_name, _text, _url, _component);
+                        new SCPDMContextMenuOpenURLCommandCapsule(_name, _text, _url, _component.Content.Master);
                     _commandCapsule.Initialize();
                     listOfGoToCommands.Add(_commandCapsule.Command);
                 }

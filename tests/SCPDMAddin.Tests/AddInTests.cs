@@ -209,6 +209,11 @@ namespace SCPDMAddin
             ContextMenu(bracket).Single(c => c.Text == "Gone").Execute();
             Assert.Equal(new[] { "", "SC-PDM" }, messageBoxes);
             Assert.Equal("/nowhere/gone.sh", bracket.TextAttributes["SCPDMContextMenuOpenURL_Gone"]);
+
+            Link(bracket.Content.Master, "Model", "/nowhere/moved.sh");
+            ContextMenu(bracket).Single(c => c.Text == "Model").Execute();
+            Assert.Equal(folder + "\\moved.sh", bracket.Content.Master.TextAttributes["SCPDMContextMenuOpenURL_Model"]);
+            Assert.False(bracket.TextAttributes.ContainsKey("SCPDMContextMenuOpenURL_Model"));
         }
 
         // an executable script that leaves a mark beside itself when it runs
