@@ -63,7 +63,6 @@ namespace SCPDMAddin
 
         private static void AddGoToContextMenuItems(Component _component) //for Component
         {
-            List<SCPDMContextMenuOpenURLCommandCapsule> _tempListOfCommandCapsules = new List<SCPDMContextMenuOpenURLCommandCapsule>();
             foreach (var kvp in _component.TextAttributes)
             {
                 if (kvp.Key.Contains("SCPDMContextMenuOpenURL"))
@@ -94,7 +93,6 @@ namespace SCPDMAddin
 
         private static void AddGoToContextMenuItems(Part _mainPart) //for Part
         {
-            List<SCPDMContextMenuOpenURLCommandCapsule> _tempListOfCommandCapsules = new List<SCPDMContextMenuOpenURLCommandCapsule>();
             foreach (var kvp in _mainPart.TextAttributes)
             {
                 if (kvp.Key.Contains("SCPDMContextMenuOpenURL"))

@@ -60,29 +60,24 @@ namespace SCPDMAddin
                 }
                 else
                 {
-                    Task _task = null, _task2 = null;
                     string _text = name.Substring(24);
                     if (component != null)
                     {
                         string _operation = "SCPDMAddin.SetTextAttribute";
-                        if (_task == null)
-                            _task = new Task(
+                        WriteBlock.ExecuteTask(_operation,
                                 () =>
                                 {
                                     component.SetTextAttribute("SCPDMContextMenuOpenURL_" + _text, _newPath);
                                 });
-                        WriteBlock.ExecuteTask(_operation, _task);
                     }
                     else if (mainPart != null)
                     {
                         string _operation = "SCPDMAddin.SetTextAttribute";
-                        if (_task2 == null)
-                            _task2 = new Task(
+                        WriteBlock.ExecuteTask(_operation,
                                 () =>
                                 {
                                     mainPart.SetTextAttribute("SCPDMContextMenuOpenURL_" + _text, _newPath);
                                 });
-                        WriteBlock.ExecuteTask(_operation, _task2);
                     }
                     MessageBox.Show("The path of linked file has been updated");
                     Process.Start(_newPath);
